@@ -192,20 +192,20 @@ namespace IR_LRN_CHARP_LIB
                                          UInt16 usIrCmdNumber);
 
         // ========================= New Added Function =============================
-        [DllImport("irLrnapi.dll", CallingConvention = CallingConvention.StdCall)]
+        [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int IR_ResetIRModule(byte ucPort);
 
         /// <summary>
         /// The serial, TCP and UDP receive timeouts are each read and set through their own
         /// function pair.
         /// </summary>
-        [DllImport("irLrnapi.dll", CallingConvention = CallingConvention.StdCall)]
+        [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int IR_GetModbusRecvTimeout();
 
-        [DllImport("irLrnapi.dll", CallingConvention = CallingConvention.StdCall)]
+        [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern void IR_SetModbusRecvTimeout(UInt16 recvTout);
 
-        [DllImport("irLrnapi.dll", CallingConvention = CallingConvention.StdCall)]
+        [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int IR_ClearOneIRLrnDataInAPI(UInt16 usIrCmdNumber, UInt16 usIrModuleIndex);
 
         [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
