@@ -286,7 +286,7 @@ namespace IR_LRN_CHARP_LIB
         public static extern void IR_EthGetSearchModuleInfo(UInt16 usCntIndex, ref SearchRespEth ModuleInfo);
 
         
-        // -------------------------- Modee TCP API ---------------------
+        // -------------------------- Modbus TCP API ---------------------
         [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int IR_MTCP_TCPNew();
         /// <summary>
@@ -382,7 +382,7 @@ namespace IR_LRN_CHARP_LIB
                                                 [MarshalAs(UnmanagedType.LPArray, 
                                                 SizeParamIndex = 3)] UInt16[] usDataArr, UInt16 usInElementCnt);
                                                 
-        // ============== Mode UDP API ================
+        // ============== Modbus UDP API ================
         [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int IR_MUDP_UDPNew(UInt32 ulIPAddr, byte ucNetID);
         /// <summary>
