@@ -122,17 +122,17 @@ namespace IR_LRN_CHARP_LIB
 
         // ========================= IR learned data processing ===============
         [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
-        public static extern int IR_SetIRCmdSummary(byte ucPort, byte usNetID, UInt16 usIrModuleIndex);
+        public static extern int IR_SetIRCmdSummary(byte ucPort, byte ucNetID, UInt16 usIrModuleIndex);
 
         // Note: user need to allocate enough int array [50] for using this function
         [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
-        public static extern int IR_SetIRCmdSummary1(byte ucPort, byte usNetID, UInt16 usIrModuleIndex,
+        public static extern int IR_SetIRCmdSummary1(byte ucPort, byte ucNetID, UInt16 usIrModuleIndex,
                                                  [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 4)] UInt16[] dataArr,
                                                  UInt16 usInElementCnt);
 
         // Note: user need to allocate enough int array [50] for using this function
         [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
-        public static extern int IR_GetIRCmdSummary(byte ucPort, byte usNetID, UInt16 usIrModuleIndex,
+        public static extern int IR_GetIRCmdSummary(byte ucPort, byte ucNetID, UInt16 usIrModuleIndex,
                                                 [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 4)] UInt16[] dataArr,
                                                 UInt16 usInElementCnt);
 
@@ -155,11 +155,11 @@ namespace IR_LRN_CHARP_LIB
         public static extern int IR_GetIrDevCmdNameInBuffer(UInt16 usIrCmdNumber, 
                                                             [MarshalAs(UnmanagedType.LPArray, 
                                                             SizeParamIndex = 2)] byte[] ucIrDevNameStr, 
-                                                            UInt16 ucDevNameUcLen, 
+                                                            UInt16 usDevNameUcLen, 
                                                             ref UInt16 usDevNameByteArrOutLen,
                                                             [MarshalAs(UnmanagedType.LPArray,
                                                             SizeParamIndex = 5)] byte[] ucIrCmdNameStr, 
-                                                            UInt16 ucIrCmdNameUcLen, 
+                                                            UInt16 usIrCmdNameUcLen, 
                                                             ref UInt16 usIrCmdNameByteArrOutLen);
 
 
@@ -240,15 +240,15 @@ namespace IR_LRN_CHARP_LIB
         public static extern void IR_ChkNIC(ref int iNiCnt);
 
         /// <summary>
-        /// szDescStr is the caller's buffer, and usDescStrLen gives its capacity. ucRtnDecrLen
+        /// szDescStr is the caller's buffer, and iDescStrLen gives its capacity. iRtnDescLen
         /// receives the length written and ulIPAddr receives the address of the NIC at ucIndex.
         /// Valid indexes follow the count from IR_ChkNIC.
         /// </summary>
         [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern void IR_GetNICInfo(byte ucIndex,
                                                [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 2)] byte[] szDescStr,
-                                                int usDescStrLen,
-                                               ref int ucRtnDecrLen,
+                                                int iDescStrLen,
+                                               ref int iRtnDescLen,
                                                ref UInt32 ulIPAddr);
         
         // --------------------------------- Search IR Ethernet Module for Communication ----------------
@@ -407,13 +407,13 @@ namespace IR_LRN_CHARP_LIB
                                             [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 2)] byte[] pucSendMsgArr,
                                             UInt16 usSendMsgArrLen,
                                             [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 4)] byte[] pucRecvMsgArr,
-                                            UInt16 usRecvMsgArrLen, ref UInt16 usRecvMsgLen, UInt32 usTimeout);
+                                            UInt16 usRecvMsgArrLen, ref UInt16 usRecvMsgLen, UInt32 ulTimeout);
 
         [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int IR_MUDP_GetBasicSetting(int hSocketUDP,  ref BasicSetParamsMTCP pEBasicSettingMTCP);
         
         [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
-        public static extern int IR_MUDP_SetBasicSetting(int hSocketUDP, BasicSetParamsMTCP pEBasicSettingMTCP, byte ucReset);
+        public static extern int IR_MUDP_SetBasicSetting(int hSocketUDP, BasicSetParamsMTCP EBasicSettingMTCP, byte ucReset);
         
         [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int IR_MUDP_RebootIRModule(int hSocketUDP);
