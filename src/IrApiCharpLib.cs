@@ -77,13 +77,13 @@ namespace IR_LRN_CHARP_LIB
         public static extern int IR_CloseCom(byte ucPort);
 
         // ========================= Basic Setting ==============================
+        /// <summary>
+        /// Field order and types must stay exactly as they are, because the DLL reads these
+        /// bytes by position. Reordering or widening any field changes the offsets.
+        /// </summary>
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
         public struct BasicSetParams
         {
-            /// <summary>
-            /// Field order and types must stay exactly as they are, because the DLL reads these
-            /// bytes by position. Reordering or widening any field changes the offsets.
-            /// </summary>
             public byte ucBaudrateIndex;
             public byte ucData;           // 7, 8
             public byte ucParity;         // 'N', 'O', 'E'
@@ -124,13 +124,13 @@ namespace IR_LRN_CHARP_LIB
         [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int IR_SetIRCmdSummary(byte ucPort, byte ucNetID, UInt16 usIrModuleIndex);
 
-        // Note: user need to allocate enough int array [50] for using this function
+        // Note: user need to allocate enough UInt16 array [50] for using this function
         [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int IR_SetIRCmdSummary1(byte ucPort, byte ucNetID, UInt16 usIrModuleIndex,
                                                  [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 4)] UInt16[] dataArr,
                                                  UInt16 usInElementCnt);
 
-        // Note: user need to allocate enough int array [50] for using this function
+        // Note: user need to allocate enough UInt16 array [50] for using this function
         [DllImport("irlrnapi.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int IR_GetIRCmdSummary(byte ucPort, byte ucNetID, UInt16 usIrModuleIndex,
                                                 [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 4)] UInt16[] dataArr,
